@@ -1071,9 +1071,9 @@ public class Biker : MonoBehaviour
 					FormGameHud.mInstance.ShowFinishTime();
 				
 					AttractCam.mInstance.Play(AttractCam.eCam.InFront);
-				}
 
-				Leaderboard.UploadScore("leaderboardmoto", FormGameHud.mInstance.GetLeaderboardTime(), new Leaderboard.OneStringParameter(CbUploadPassed), new Leaderboard.OneStringParameter(CbUploadFailed));
+					Leaderboard.UploadScore("leaderboardmoto", FormGameHud.mInstance.GetLeaderboardTime(), new Leaderboard.OneStringParameter(CbUploadPassed), new Leaderboard.OneStringParameter(CbUploadFailed));
+				}
 			}	
 			
 			nLaps++;
@@ -1188,7 +1188,7 @@ public class Biker : MonoBehaviour
 		if (Level.mInstance.mGameMode == eGameMode.Outrun && BikerInput == eInput.User)
 		{
 			Level.mInstance.nLevel++;
-			Level.mInstance.LoadSegment(Level.mInstance.nLevel);
+			Level.mInstance.LoadSegment(Level.mInstance.nLevel, false);
 			
 			if (Level.mInstance.PoliceBiker)
 			{
@@ -1216,6 +1216,7 @@ public class Biker : MonoBehaviour
 
 	void CbUploadPassed(string inResponse)
 	{	
+		Graph.Show(Leaderboard.sLeaderboardMoto);
 	}
 	
 	void CbUploadFailed(string inResponse)

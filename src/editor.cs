@@ -18,6 +18,7 @@ public class Editor : MonoBehaviour
 	public Transform		HurdlesRoot;
 	private Vector3			mInitPos;
 	private int				mAmbientIndex;
+	private Hurdle.eType	mHurdleType;
 
 	private void Start()
 	{
@@ -190,11 +191,54 @@ public class Editor : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Writes the hurdles to the current level's file in the format that Level.LoadLevel reads.
+	/// </summary>
 	public void SaveLevel()
 	{
+		Hurdle[]		hurdles = HurdlesRoot.GetComponentsInChildren<Hurdle>();
+		string			levelPath = Path.Combine(Application.dataPath, "Resources/TestLevels/default" + Level.mInstance.nLevel.ToString() + ".bytes");
+		using (BinaryWriter writer = new BinaryWriter(File.Create(levelPath)))
+		{
+			writer.Write(hurdles.Length);
+			for (int i = 0; i < hurdles.Length; i++)
+				hurdles[i].Save(writer);
+		}
+		Debug.Log("Saved " + levelPath);
 	}
 
 	public void LoadLevel()
 	{
+		Level.mInstance.LoadLevel(Level.mInstance.nLevel, false);
+	}
+
+	private void Update()
+	{
+		if (Level.mInstance.Mode != Level.eMode.Edit)
+			return;
+		bool		big = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+		if (Input.GetKeyDown(KeyCode.LeftArrow))
+			Move(-1, big);
+		else if (Input.GetKeyDown(KeyCode.RightArrow))
+			Move(+1, big);
+		else if (Input.GetKeyDown(KeyCode.Home))
+			MoveReset();
+		else if (Input.GetKeyDown(KeyCode.End))
+			MoveEnd();
+		else if (Input.GetKeyDown(KeyCode.PageUp) || Input.GetKeyDown(KeyCode.PageDown))
+		{
+			mHurdleType = (Hurdle.eType)Mathf.Clamp((int)mHurdleType + (Input.GetKeyDown(KeyCode.PageUp) ? 1 : -1), 0, (int)Hurdle.eType.AmbBillboardUnused5);
+			Debug.Log("Hurdle " + mHurdleType);
+		}
+		else if (Input.GetKeyDown(KeyCode.Insert))
+			AddHurdle(mHurdleType);
+		else if (Input.GetKeyDown(KeyCode.Delete))
+			RemoveHurdle();
+		else if (Input.GetKeyDown(KeyCode.S))
+			SaveLevel();
+		else if (Input.GetKeyDown(KeyCode.L))
+			LoadLevel();
+		else if (Input.GetKeyDown(KeyCode.Tab))
+			ChangeMode(Level.eMode.Play);
 	}
 }
