@@ -115,8 +115,7 @@ public class FormGameHud : MonoBehaviour
 
 		if (!mFinished)
 			return;
-		// Past the last level there is no scene or level file to load.
-		if (Input.GetKeyDown(KeyCode.Return) && Level.mInstance.nLevel + 1 < Level.NUM_LEVELS)
+		if (Input.GetKeyDown(KeyCode.Return))
 		{
 			mFinished = false;
 			Level.mInstance.DoNextLevel();
