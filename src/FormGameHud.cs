@@ -31,7 +31,9 @@ public class FormGameHud : MonoBehaviour
 	{
 		if (!mInstance)
 			return;
-		mInstance.gameObject.SetActiveRecursively(true);
+		// Showing a visible form changes nothing, so its hint objects keep their state.
+		if (!mInstance.gameObject.active)
+			mInstance.gameObject.SetActiveRecursively(true);
 		mInstance.mGameMode = inMode;
 		mInstance.PlaceText.text = "";
 		if (inReset)

@@ -19,7 +19,9 @@ public class FormStart : MonoBehaviour
 	{
 		if (!mInstance)
 			return;
-		mInstance.gameObject.SetActiveRecursively(true);
+		// Showing a visible form changes nothing, so its hint objects keep their state.
+		if (!mInstance.gameObject.active)
+			mInstance.gameObject.SetActiveRecursively(true);
 		FormGameHud.Hide();
 		FormPostgameOutrun.Hide();
 		Graph.Hide();
