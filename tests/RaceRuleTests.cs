@@ -1,0 +1,181 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class RaceRuleTests
+{
+	static Biker Ride()
+	{
+		World.Start();
+		World.Press(KeyCode.Return);
+		Assert.True(World.RunUntil(() => World.User.State == Biker.eState.Normal, 3.5f));
+		return World.User;
+	}
+
+	// A private field's value, or else the private method's result.
+	static object Priv(object o, string n, params object[] a)
+	{
+		const BindingFlags F = BindingFlags.NonPublic | BindingFlags.Instance;
+		FieldInfo f = o.GetType().GetField(n, F);
+		return f != null ? f.GetValue(o) : o.GetType().GetMethod(n, F).Invoke(o, a);
+	}
+
+	// A trigger box on the user's lane (z = 0), w wide around x.
+	static BoxCollider Pad(string n, float x, float w)
+	{
+		BoxCollider c = new GameObject(n).AddComponent<BoxCollider>();
+		c.isTrigger = true;
+		c.transform.position = new Vector3(x, 0, 0);
+		c.size = new Vector3(w, 20, 1);
+		return c;
+	}
+
+	[Fact]
+	public void PadsSetVelocityAndOverlappingSlowZonesKeepDrag()
+	{
+		Biker u = Ride();
+		Rigidbody b = u.rigidbody;
+		foreach (var (pad, from, to) in new[] {
+			("Jump", new Vector3(5, 2), new Vector3(15, 15)), ("Jump", new Vector3(20, 17), new Vector3(20, 17)),
+			("Bounce", new Vector3(10, 3), new Vector3(10, 3)), ("Bounce", new Vector3(10, -3), new Vector3(15, 10)),
+			("Speed", new Vector3(10, 5), new Vector3(24, 0)), ("Speed", new Vector3(22, 5), new Vector3(27, 0)) })
+		{
+			b.velocity = from;
+			u.SendMessage("OnTriggerEnter", Pad(pad, -500, 1));
+			Assert.Equal(to, b.velocity);
+		}
+
+		// Through the physics: zones x..x+6 and x+4..x+10; the bike is 1.6 long.
+		float x = u.Pos.x + 5;
+		Pad("Slow", x + 3, 6);
+		Pad("Slow", x + 7, 6);
+		Assert.True(World.RunUntil(() => b.drag == 5, 2));
+		Assert.True(World.RunUntil(() => u.Pos.x > x + 7, 5));
+		Assert.Equal(5, b.drag);
+		Assert.True(World.RunUntil(() => b.drag == 0, 5));
+		Assert.True(u.Pos.x > x + 10.7f);
+	}
+
+	[Fact]
+	public void LaneChangesStopAtTheOuterLanes()
+	{
+		Biker u = Ride();
+		float z = 0;
+		foreach (var (k, to) in new[] { (KeyCode.A, 2f), (KeyCode.A, 2f), (KeyCode.Z, 0f), (KeyCode.Z, -2f), (KeyCode.Z, -2f), (KeyCode.A, 0f) })
+		{
+			World.Press(k);
+			Assert.Equal(to != z, u.GetComponent<iTween>() != null);
+			World.Steps(8);
+			Assert.Equal(z = to, u.Pos.z, 3);
+		}
+	}
+
+	[Fact]
+	public void BoostOnlyAtFullEnergyAndRefillFollowsIntensity()
+	{
+		Biker u = Ride();
+		Rigidbody b = u.rigidbody;
+		DeviceManager.Instance.SetConnected(true);
+		Assert.Equal(1, u.Energy);
+		float v = b.velocity.x;
+		World.Press(KeyCode.UpArrow);
+		Assert.True(b.velocity.x > v + 4.5f && u.Energy < 0.02f);
+		float e = u.Energy;
+		v = b.velocity.x;
+		World.Press(KeyCode.UpArrow);
+		Assert.True(b.velocity.x < v + 0.5f && u.Energy > e);
+		foreach (int i in new[] { 2, 3, 1, 0 })
+		{
+			DeviceManager.Instance.SetIntensity(i);
+			e = u.Energy;
+			World.Steps(50);
+			Assert.Equal(e + 0.15f * i, u.Energy, 3);
+		}
+	}
+
+	[Fact]
+	public void HeadOnHitAbove18ExplodesAndComesBack12Ahead()
+	{
+		foreach (float v in new[] { 15f, 25f })
+		{
+			Biker u = Ride();
+			float w = u.Pos.x + 3;
+			Pad("Wall", w, 1).isTrigger = false;
+			u.rigidbody.velocity = new Vector3(v, 0);
+			Assert.True(World.RunUntil(() => u.rigidbody.velocity.x == 0, 1));
+			float x = u.rigidbody.position.x;
+			Assert.Equal(v > 18, u.State == Biker.eState.Explode);
+			Assert.Equal(v > 18, u.FxExplode.isPlaying);
+			Assert.Equal(v < 18, u.GetComponentsInChildren<ParticleSystem>().Single(p => p.name.StartsWith("FxHitSparks")).isPlaying);
+			Assert.True(World.RunUntil(() => u.State == Biker.eState.Normal, 1.1f));
+			if (v > 18)
+				Assert.Equal(x + 12, u.rigidbody.position.x, 3);
+			World.Steps(50);
+			Assert.Equal(v > 18, u.Pos.x > w);
+		}
+	}
+
+	[Fact]
+	public void RubberBandScalesRivalSpeedWithinBounds()
+	{
+		Biker u = Ride();
+		Level.mInstance.nLevel = 1;
+		foreach (Biker r in World.Rivals())
+			foreach (var (d, f, done) in new[] { (30f, 1.3f, false), (-50f, 0.75f, false), (100f, 1.75f, false), (100f, 1f, true) })
+			{
+				u.bFinishFlag = done;
+				r.transform.position = new Vector3(u.Pos.x + 15 + 17 * (1 + r.RacePlace) - d, 0, r.Pos.z);
+				r.SendMessage("UpdateInputAI");
+				Assert.Equal((float)Priv(r, "fSavedNormalMaxSpeed") * f, r.NormalMaxSpeed, 3);
+				Assert.Equal(24 * f, r.BoostMaxSpeed, 3);
+			}
+	}
+
+	[Fact]
+	public void UnknownHurdleIsSkippedAndSpawnsKeepClearOfHurdles()
+	{
+		World.Start();
+		Level l = Level.mInstance;
+		Transform h = l.HurdlesRoot;
+		MemoryStream ms = new MemoryStream();
+		BinaryWriter wr = new BinaryWriter(ms);
+		wr.Write(99);
+		wr.Write(50f);
+		wr.Write((int)Hurdle.eType.HurdleA);
+		wr.Write(100f);
+		ms.Position = 0;
+		BinaryReader rd = new BinaryReader(ms);
+		Assert.Empty(h.GetComponentsInChildren<Hurdle>());
+		Hurdle.Load(rd, h);
+		Assert.Equal(8, ms.Position);
+		Assert.Empty(h.GetComponentsInChildren<Hurdle>());
+		Hurdle.Load(rd, h);
+		Assert.Equal(100, h.GetComponentsInChildren<Hurdle>().Single().transform.position.x);
+
+		// Its renderer spans 99..101.
+		float c = l.MainCamera.transform.position.x;
+		foreach (var (x, ok) in new[] { (98.45f, true), (98.55f, false), (101.45f, false), (101.55f, true) })
+			Assert.Equal(ok, (bool)Priv(l, "SpawnBiker", x - c));
+	}
+
+	[Fact]
+	public void EachLevelTintsItsOwnPipeMaterial()
+	{
+		World.Start();
+		Level l = Level.mInstance;
+		for (int n = 0; n < 10; n++)
+		{
+			Material m = ((GameObject)Resources.Load("Scenes/Scene" + n % 8)).GetComponentInChildren<Renderer>().sharedMaterials[0];
+			l.nLevel = n;
+			if (n < 8)
+				l.LoadLevel(n);
+			else
+				l.LoadSegment(n);
+			World.Steps(1);
+			Material p = ((GameObject)Priv(l, "mSceneRoot")).GetComponentInChildren<PipeColor>().Pipes.sharedMaterials[0];
+			Assert.Equal(l.Pipes[n % l.Pipes.Length], p.color);
+			Assert.NotSame(m, p);
+			Assert.Equal(Color.white, m.color);
+		}
+	}
+}
