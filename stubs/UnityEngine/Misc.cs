@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -292,18 +293,23 @@ namespace UnityEngine
 	{
 		private Task<string>	mTask;
 
+		/// <summary>
+		/// Sent at once, as the engine does, so the request takes the proxy setting of this moment.
+		/// </summary>
 		public WWW(string inUrl)
 		{
-			mTask = Task.Run(async () =>
+			mTask = Fetch(inUrl, HttpClient.DefaultProxy);
+		}
+
+		private static async Task<string> Fetch(string inUrl, IWebProxy inProxy)
+		{
+			using (HttpClient client = new HttpClient(new HttpClientHandler { Proxy = inProxy }))
 			{
-				using (HttpClient client = new HttpClient())
-				{
-					client.Timeout = TimeSpan.FromSeconds(10);
-					HttpResponseMessage		response = await client.GetAsync(inUrl);
-					response.EnsureSuccessStatusCode();
-					return await response.Content.ReadAsStringAsync();
-				}
-			});
+				client.Timeout = TimeSpan.FromSeconds(10);
+				HttpResponseMessage		response = await client.GetAsync(inUrl);
+				response.EnsureSuccessStatusCode();
+				return await response.Content.ReadAsStringAsync();
+			}
 		}
 
 		public bool isDone { get { return mTask.IsCompleted; } }

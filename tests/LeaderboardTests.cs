@@ -1,0 +1,69 @@
+using System.Reflection;
+using LeaderboardServer;
+using UnityEngine;
+using Xunit;
+
+public class LeaderboardTests
+{
+	private static Graph TheGraph()
+	{
+		return (Graph)typeof(Graph).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	}
+
+	// Rides a race from its countdown to the finish (the key pressed once when riding starts),
+	// then lets the rivals finish too; returns the player's leaderboard time.
+	private static int Race(KeyCode inKey)
+	{
+		Assert.True(World.RunUntil(() => World.User.State == Biker.eState.Normal, 4));
+		World.Steps(250);
+		World.Press(inKey);
+		Assert.True(World.RunUntil(() => FormGameHud.mInstance.FinishText.text != "", 40));
+		Assert.True(World.RunUntil(() => World.Rivals().All(r => r.State == Biker.eState.Finished), 40));
+		return FormGameHud.mInstance.GetLeaderboardTime();
+	}
+
+	[Fact]
+	public async Task TwoRacesUploadOnlyThePlayersTimesAndTheGraphShowsThem()
+	{
+		var app = Server.Start("http://127.0.0.1:0");
+		try
+		{
+			World.Start(Server.Address(app));
+			Graph		graph = TheGraph();
+			World.Press(KeyCode.Return);
+			int		first = Race(KeyCode.None);
+			Assert.True(World.RunUntil(() => graph.theYou.text == "You\n" + first, 600));
+			Assert.Equal(new[] { first }, Server.Scores(Leaderboard.sLeaderboardMoto));
+			Assert.Equal("Low\n" + first, graph.theLow.text);
+			Assert.Equal("High\n" + first, graph.theHigh.text);
+			Assert.Equal(0, graph.theLineForTheGraph.positionCount);
+			Assert.Equal(0, graph.theLineYou.positionCount);
+
+			World.Press(KeyCode.R);
+			int		second = Race(KeyCode.UpArrow);
+			Assert.NotEqual(first, second);
+			Assert.True(World.RunUntil(() => graph.theLineForTheGraph.positionCount > 0, 600));
+			Assert.Equal(new[] { first, second }, Server.Scores(Leaderboard.sLeaderboardMoto));
+			Assert.Equal("Low\n" + Math.Min(first, second), graph.theLow.text);
+			Assert.Equal("High\n" + Math.Max(first, second), graph.theHigh.text);
+			Assert.Equal("You\n" + second, graph.theYou.text);
+			Assert.Equal(2, graph.theLineYou.positionCount);
+		}
+		finally
+		{
+			await app.StopAsync();
+			await app.DisposeAsync();
+		}
+	}
+
+	[Fact]
+	public void FailedUploadLeavesTheGraphEmpty()
+	{
+		World.Start();
+		Graph		graph = TheGraph();
+		World.Press(KeyCode.Return);
+		Race(KeyCode.None);
+		Assert.False(World.RunUntil(() => graph.theLow.text != "" || graph.theYou.text != "", 30));
+		Assert.Equal(0, graph.theLineForTheGraph.positionCount);
+	}
+}
