@@ -261,7 +261,7 @@ namespace UnityEngine
 		/// <summary>
 		/// Deep copy of the hierarchy; fields of the scripts that point inside it point at the copies.
 		/// </summary>
-		internal static GameObject Clone(GameObject inOriginal, Transform inParent, bool inAddToScene = true)
+		internal static GameObject Clone(GameObject inOriginal, bool inAddToScene = true)
 		{
 			Dictionary<Object, Object>	map = new Dictionary<Object, Object>();
 			GameObject					clone = CopyTree(inOriginal, map);

@@ -36,12 +36,12 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object inOriginal)
 		{
-			return Engine.Clone((GameObject)inOriginal, null);
+			return Engine.Clone((GameObject)inOriginal);
 		}
 
 		public static Object Instantiate(Object inOriginal, Vector3 inPosition, Quaternion inRotation)
 		{
-			GameObject	clone = Engine.Clone((GameObject)inOriginal, null, false);
+			GameObject	clone = Engine.Clone((GameObject)inOriginal, false);
 			clone.transform.position = inPosition;
 			clone.transform.rotation = inRotation;
 			Engine.AddToScene(clone);
