@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Vector2(float inX, float inY) { x = inX; y = inY; }
 
 		public static implicit operator Vector2(Vector3 inV) { return new Vector2(inV.x, inV.y); }
-		public static implicit operator Vector3(Vector2 inV) { return new Vector3(inV.x, inV.y, 0); }
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
 	}
 

@@ -70,7 +70,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject		gameObject;
-		public Collider			collider;
 		public Vector3			relativeVelocity;
 		public ContactPoint[]	contacts;
 
@@ -81,7 +80,6 @@ namespace UnityEngine
 	{
 		public Vector3		point;
 		public Vector3		normal;
-		public Collider		collider;
 	}
 
 	public static class Physics
@@ -134,7 +132,6 @@ namespace UnityEngine
 			return new Collision
 			{
 				gameObject = inOtherBody != null ? inOtherBody.gameObject : inOther.gameObject,
-				collider = inOther,
 				relativeVelocity = inRelativeVelocity,
 				contacts = new ContactPoint[] { contact }
 			};
@@ -290,7 +287,7 @@ namespace UnityEngine
 					best = tMin;
 					Vector3		normal = Vector3.zero;
 					normal[hitAxis] = dir[hitAxis] > 0 ? -1 : 1;
-					outHit = new RaycastHit { point = inStart + dir * tMin, normal = normal, collider = col };
+					outHit = new RaycastHit { point = inStart + dir * tMin, normal = normal };
 				}
 			}
 			return best < float.MaxValue;
