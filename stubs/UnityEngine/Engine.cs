@@ -75,14 +75,8 @@ namespace UnityEngine
 			Time.frameCount++;
 			foreach (GameObject obj in sObjects.ToArray())
 			{
-				if (obj.mActive && !obj.mDestroyed)
-				{
-					foreach (MonoBehaviour b in obj.Behaviours())
-					{
-						if (!b.mAwake)
-							Awaken(b);
-					}
-				}
+				if (!obj.mDestroyed)
+					AwakenNew(obj);
 			}
 
 			foreach (MonoBehaviour b in sBehaviours.ToArray())
@@ -129,7 +123,6 @@ namespace UnityEngine
 					c.mDone = true;
 				else if (c.mWait is WaitForSeconds ? Time.time >= c.mUntil - 1e-5f :
 						c.mWait is WWW ? ((WWW)c.mWait).isDone :
-						c.mWait is Coroutine ? ((Coroutine)c.mWait).mDone :
 						c.mFrame < Time.frameCount)
 					Advance(c);
 				if (c.mDone)
@@ -239,19 +232,26 @@ namespace UnityEngine
 			sObjects.Add(inObject);
 			foreach (Transform child in inObject.transform.mChildren)
 				AddToScene(child.gameObject);
-			if (sRunning && inObject.mActive)
+			if (sRunning)
+				AwakenNew(inObject);
+		}
+
+		/// <summary>
+		/// Awake and OnEnable for the behaviours of an active object that have had none yet.
+		/// </summary>
+		private static void AwakenNew(GameObject inObject)
+		{
+			if (!inObject.mActive)
+				return;
+			foreach (MonoBehaviour b in inObject.Behaviours())
 			{
-				foreach (MonoBehaviour b in inObject.Behaviours())
-				{
-					if (!b.mAwake)
-						Awaken(b);
-				}
+				if (!b.mAwake)
+					Awaken(b);
 			}
 		}
 
 		internal static void MakeTemplate(GameObject inObject)
 		{
-			inObject.mTemplate = true;
 			inObject.mInScene = false;
 			sObjects.Remove(inObject);
 			foreach (Transform child in inObject.transform.mChildren)

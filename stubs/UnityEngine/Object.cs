@@ -66,7 +66,6 @@ namespace UnityEngine
 	{
 		internal List<Component>	mComponents = new List<Component>();
 		internal bool				mActive = true;
-		internal bool				mTemplate;
 		internal bool				mInScene;
 		public string				tag = "Untagged";
 		public int					layer;

@@ -2,13 +2,10 @@
 // FadeTo, Stop and Hash, each tween a linear one run by its own iTween component.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	private static List<iTween>	sTweens = new List<iTween>();
-
 	private bool		mFade;
 	private bool		mStopped;
 	private float		mFrom;
@@ -47,9 +44,9 @@ public class iTween : MonoBehaviour
 	// Ends the object's own tweens (not its children's) at once, where they are.
 	public static void Stop(GameObject inObject)
 	{
-		foreach (iTween tween in sTweens.ToArray())
+		foreach (iTween tween in inObject.GetComponentsInChildren<iTween>())
 		{
-			if (!tween || tween.gameObject == inObject)
+			if (tween.gameObject == inObject)
 				tween.EndTween();
 		}
 	}
@@ -58,14 +55,12 @@ public class iTween : MonoBehaviour
 	{
 		iTween	tween = inObject.AddComponent<iTween>();
 		tween.mTime = inTime;
-		sTweens.Add(tween);
 		return tween;
 	}
 
 	private void EndTween()
 	{
 		mStopped = true;
-		sTweens.Remove(this);
 		Destroy(this);
 	}
 
