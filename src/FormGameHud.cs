@@ -80,11 +80,11 @@ public class FormGameHud : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The race time in hundredths of a second.
+	/// The race time in whole milliseconds.
 	/// </summary>
 	public int GetLeaderboardTime()
 	{
-		return Mathf.RoundToInt(mTime * 100);
+		return Mathf.RoundToInt(mTime * 1000);
 	}
 
 	private static string FormatTime(float inTime)

@@ -10,12 +10,13 @@ public class LeaderboardTests
 		return (Graph)typeof(Graph).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 	}
 
-	// Rides a race from its countdown to the finish (the key pressed once when riding starts),
-	// then lets the rivals finish too; returns the player's leaderboard time.
+	// Rides a race from its countdown to the finish (the key pressed once, late in the ride, so
+	// that a boost gains only about a quarter of a second), then lets the rivals finish too;
+	// returns the player's leaderboard time.
 	private static int Race(KeyCode inKey)
 	{
 		Assert.True(World.RunUntil(() => World.User.State == Biker.eState.Normal, 4));
-		World.Steps(250);
+		World.Steps(380);
 		World.Press(inKey);
 		Assert.True(World.RunUntil(() => FormGameHud.mInstance.FinishText.text != "", 40));
 		Assert.True(World.RunUntil(() => World.Rivals().All(r => r.State == Biker.eState.Finished), 40));
