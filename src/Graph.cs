@@ -60,7 +60,7 @@ public class Graph : MonoBehaviour {
 		int nSmallerNumber = SmallerNumber(fMax);	// Ex: if a 500 is the max number found.  We want to round by 100 for graph
 		float fDiffValue = fMax - fMin;
 		int nScaledMin = (int)(fMin - (fDiffValue * 0.05f));
-		int nScaledMax = (int)(fMax + (fDiffValue * 0.05f));
+		int nScaledMax = (int)Math.Ceiling(fMax + (fDiffValue * 0.05f));	// Rounded up, so a small range still has a point past fMax
 		int nStepSize = (nScaledMax - nScaledMin) / nSmallerNumber;
 		
 		theLineYou.SetVertexCount(2);
@@ -89,6 +89,8 @@ public class Graph : MonoBehaviour {
                 theScaledDataPoints.Add(pt);
 			}
 			
+			// Scores are whole numbers, so there are at least two points: a small range takes a smaller step.
+			nNumberofZeros = Math.Min(nNumberofZeros, theScaledDataPoints.Count / 2);
 			for (int l = 0; l < theScaledDataPoints.Count; l++) 
 			{
                 // Due to the massive numbers across the board... we need to shrink this graph down before displaying it.

@@ -57,6 +57,29 @@ public class LeaderboardTests
 		}
 	}
 
+	// Times 7 ms apart: the curve is drawn all the same, and the High line ends right of Low.
+	[Fact]
+	public async Task CloseTimesStillDrawTheCurve()
+	{
+		var app = Server.Start("http://127.0.0.1:0");
+		try
+		{
+			World.Start(Server.Address(app));
+			Graph		graph = TheGraph();
+			Leaderboard.UploadScore(Leaderboard.sLeaderboardMoto, 8635, null, null);
+			Leaderboard.UploadScore(Leaderboard.sLeaderboardMoto, 8642, null, null);
+			Assert.True(World.RunUntil(() => Server.Scores(Leaderboard.sLeaderboardMoto).Count == 2, 600));
+			Graph.Show(Leaderboard.sLeaderboardMoto);
+			Assert.True(World.RunUntil(() => graph.theLineForTheGraph.positionCount > 0, 600));
+			Assert.True(World.RunUntil(() => graph.theLineHigh.GetPosition(1).x > graph.theLineLow.GetPosition(1).x, 1));
+		}
+		finally
+		{
+			await app.StopAsync();
+			await app.DisposeAsync();
+		}
+	}
+
 	[Fact]
 	public void FailedUploadLeavesTheGraphEmpty()
 	{
