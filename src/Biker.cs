@@ -686,9 +686,8 @@ public class Biker : MonoBehaviour
 				Invoke("PickLaneImmediate", 0.2f);				
 			}
 			
-			// After a total of 3 s spent below 1 unit/s on x, the AI is exploded and respawned 12
-			// units ahead. The timer isn't reset when speed recovers, so the slow periods
-			// accumulate.
+			// After 3 s in a row spent below 1 unit/s on x, the AI is exploded and respawned 12
+			// units ahead.
 			if (mRigidbody.velocity.x < 1.0f && mChaseBiker == null)
 			{
 				fSlowRespawnTimer += Time.deltaTime;
@@ -699,6 +698,10 @@ public class Biker : MonoBehaviour
 					StartCoroutine(DoExplode(VEL_Y_FOR_HARD_HIT));
 					fSlowRespawnTimer = 0.0f;
 				}
+			}
+			else
+			{
+				fSlowRespawnTimer = 0.0f;
 			}
 			
 			if (mRigidbody.position.y < -5.0f)

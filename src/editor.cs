@@ -158,7 +158,8 @@ public class Editor : MonoBehaviour
 	/// <summary>
 	/// Copies every track hurdle (types below HurdleSegmentEnd) so the copy's offset from this x
 	/// matches the original's offset from the start. Example: start 0, hurdle at 12, finish at 200
-	/// gives a copy at 212. Scenery and finish lines are not copied.
+	/// gives a copy at 212. The finish line is copied too (at 400): that copy ends the second lap.
+	/// Scenery is not copied.
 	/// </summary>
 	private void LapDuplicate(float inPosX)
 	{
