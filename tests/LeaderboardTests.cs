@@ -23,14 +23,27 @@ public class LeaderboardTests
 		return FormGameHud.mInstance.GetLeaderboardTime();
 	}
 
-	[Fact]
-	public async Task TwoRacesUploadOnlyThePlayersTimesAndTheGraphShowsThem()
+	// Runs the body in a fresh scene whose requests go to a started leaderboard server stand-in.
+	private static async Task WithServer(Action<Graph> inBody)
 	{
 		var app = Server.Start("http://127.0.0.1:0");
 		try
 		{
 			World.Start(Server.Address(app));
-			Graph		graph = TheGraph();
+			inBody(TheGraph());
+		}
+		finally
+		{
+			await app.StopAsync();
+			await app.DisposeAsync();
+		}
+	}
+
+	[Fact]
+	public Task TwoRacesUploadOnlyThePlayersTimesAndTheGraphShowsThem()
+	{
+		return WithServer(graph =>
+		{
 			World.Press(KeyCode.Return);
 			int		first = Race(KeyCode.None);
 			Assert.True(World.RunUntil(() => graph.theYou.text == "You\n" + first, 600));
@@ -49,35 +62,22 @@ public class LeaderboardTests
 			Assert.Equal("High\n" + Math.Max(first, second), graph.theHigh.text);
 			Assert.Equal("You\n" + second, graph.theYou.text);
 			Assert.Equal(2, graph.theLineYou.positionCount);
-		}
-		finally
-		{
-			await app.StopAsync();
-			await app.DisposeAsync();
-		}
+		});
 	}
 
 	// Times 7 ms apart: the curve is drawn all the same, and the High line ends right of Low.
 	[Fact]
-	public async Task CloseTimesStillDrawTheCurve()
+	public Task CloseTimesStillDrawTheCurve()
 	{
-		var app = Server.Start("http://127.0.0.1:0");
-		try
+		return WithServer(graph =>
 		{
-			World.Start(Server.Address(app));
-			Graph		graph = TheGraph();
 			Leaderboard.UploadScore(Leaderboard.sLeaderboardMoto, 8635, null, null);
 			Leaderboard.UploadScore(Leaderboard.sLeaderboardMoto, 8642, null, null);
 			Assert.True(World.RunUntil(() => Server.Scores(Leaderboard.sLeaderboardMoto).Count == 2, 600));
 			Graph.Show(Leaderboard.sLeaderboardMoto);
 			Assert.True(World.RunUntil(() => graph.theLineForTheGraph.positionCount > 0, 600));
-			Assert.True(World.RunUntil(() => graph.theLineHigh.GetPosition(1).x > graph.theLineLow.GetPosition(1).x, 1));
-		}
-		finally
-		{
-			await app.StopAsync();
-			await app.DisposeAsync();
-		}
+			Assert.True(graph.theLineHigh.GetPosition(1).x > graph.theLineLow.GetPosition(1).x);
+		});
 	}
 
 	[Fact]
