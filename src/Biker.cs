@@ -95,7 +95,7 @@ public class Biker : MonoBehaviour
 	
 	private float fEnergy  	= ENERGY_START;
 	
-	int nIntensity = 2;
+	int nIntensity = INTENSITY_DEFAULT;
 	
 	Transform mTransform;
 	Rigidbody mRigidbody;
@@ -597,9 +597,9 @@ public class Biker : MonoBehaviour
 				fChaseLaneDelay -= Time.deltaTime;
 			}
 			
-			// This compares y against the camera z offset (-10) as a fall depth. Falling that low,
-			// or trailing the target by 50 units, removes the chaser and loads a new police bike.
-			if (mTransform.position.y < CAM_OFFSET_Z || mTransform.position.x < fOpponentPosX - 50.0f)
+			// Falling below y = -10, or trailing the target by 50 units, removes the chaser and
+			// loads a new police bike.
+			if (mTransform.position.y < -10.0f || mTransform.position.x < fOpponentPosX - 50.0f)
 			{
 				Destroy(gameObject);
 				Level.mInstance.LoadPolice();
@@ -695,7 +695,7 @@ public class Biker : MonoBehaviour
 				if (fSlowRespawnTimer >= 3.0f)
 				{
 					Debug.Log("Warning - Respwning AI because immobile!!!");
-					StartCoroutine(DoExplode(VEL_Y_FOR_HARD_HIT));
+					StartCoroutine(DoExplode(12.0f));
 					fSlowRespawnTimer = 0.0f;
 				}
 			}
@@ -864,15 +864,15 @@ public class Biker : MonoBehaviour
 			if (Level.mInstance.Mode == Level.eMode.Play)
 			{
 				// camera movement:
-				float LOOK_FORWARD_FACTOR = mRigidbody.position.y * 0.55f;
-				float LOOK_AHEAD_FACTOR = mRigidbody.position.y * -0.6f;
+				float fLookForwardFactor = mRigidbody.position.y * 0.55f;
+				float fLookAheadFactor = mRigidbody.position.y * -0.6f;
 				
 				// With the bike at y = 10, the y offset is 6.5 - 10 + 5.5 = 2.0 and the z term
 				// gains -6. Higher bikes get a lower, more pulled-back camera relative to the
 				// bike.
 				Vector3 theCameraOffset = new Vector3(	CAM_OFFSET_X, 
-													CAM_OFFSET_Y - (mRigidbody.position.y * 1.0f) + LOOK_FORWARD_FACTOR, 
-													CAM_OFFSET_Z - (mRigidbody.position.z * 1.00f) + LOOK_AHEAD_FACTOR );
+													CAM_OFFSET_Y - (mRigidbody.position.y * 1.0f) + fLookForwardFactor, 
+													CAM_OFFSET_Z - (mRigidbody.position.z * 1.00f) + fLookAheadFactor );
 				
 				// Moves the camera a fraction deltaTime * CAM_SPEED of the way toward its target
 				// each step. With a 0.02 s step that is 20% per step, which assumes deltaTime *
@@ -937,7 +937,7 @@ public class Biker : MonoBehaviour
 		{
 			if (inCollisionInfo.relativeVelocity.x < -VEL_X_FOR_HARD_HIT)
 			{
-				StartCoroutine(DoExplode(VEL_Y_FOR_HARD_HIT));				
+				StartCoroutine(DoExplode(12.0f));				
 				Sound.PlayParentedSoundAtLocation(Sound.eSoundID.ground_hit_01, mTransform.position, mTransform);
 			}
 			else if (inCollisionInfo.relativeVelocity.x < -VEL_X_FOR_SOFT_HIT)
@@ -950,8 +950,7 @@ public class Biker : MonoBehaviour
 	
 	/// <summary>
 	/// Hides the bike for 1 s with collider and physics off, then respawns it inDistForward units
-	/// ahead along x. Callers pass VEL_Y_FOR_HARD_HIT (12) as a distance, or 0 for an in-place
-	/// respawn.
+	/// ahead along x. Callers pass 12, or 0 for an in-place respawn.
 	/// </summary>
 	IEnumerator DoExplode(float inDistForward)
 	{
@@ -988,9 +987,8 @@ public class Biker : MonoBehaviour
 		mRigidbody.WakeUp();
 		mState = theSavedState;
 
-		// Runs LAYER_UNTOUCHABLE (10) blink cycles of 0.2 s each, so renderers flicker for about 2
-		// s after the respawn; the loop count reuses the layer constant as a number.
-		for (int i=0; i<LAYER_UNTOUCHABLE; ++i)
+		// Runs 10 blink cycles of 0.2 s each, so renderers flicker for about 2 s after the respawn.
+		for (int i=0; i<10; ++i)
 		{
 			foreach (MeshRenderer r in theVisiblePart)
 			{
@@ -1075,7 +1073,7 @@ public class Biker : MonoBehaviour
 				
 					AttractCam.mInstance.Play(AttractCam.eCam.InFront);
 
-					Leaderboard.UploadScore("leaderboardmoto", FormGameHud.mInstance.GetLeaderboardTime(), new Leaderboard.OneStringParameter(CbUploadPassed), new Leaderboard.OneStringParameter(CbUploadFailed));
+					Leaderboard.UploadScore(Leaderboard.sLeaderboardMoto, FormGameHud.mInstance.GetLeaderboardTime(), new Leaderboard.OneStringParameter(CbUploadPassed), new Leaderboard.OneStringParameter(CbUploadFailed));
 				}
 			}	
 			
@@ -1085,10 +1083,10 @@ public class Biker : MonoBehaviour
 		else if (inCollider.name == "Jump")
 		{
 			Vector3 theVel = mRigidbody.velocity;
-			// Jump pads raise both x and y velocity to at least RUBBERBAND_OFFSET (15). Faster
-			// bikes keep their speed, and slower ones are lifted to 15.
-			theVel.x = Mathf.Max(theVel.x, RUBBERBAND_OFFSET);
-			theVel.y = Mathf.Max(theVel.y, RUBBERBAND_OFFSET);
+			// Jump pads raise both x and y velocity to at least 15. Faster bikes keep their speed,
+			// and slower ones are lifted to 15.
+			theVel.x = Mathf.Max(theVel.x, 15.0f);
+			theVel.y = Mathf.Max(theVel.y, 15.0f);
 
 			mRigidbody.velocity = theVel;
 			Sprite.rotation = Quaternion.Euler(0.0f, 0.0f, 45.0f);
@@ -1277,9 +1275,9 @@ public class Biker : MonoBehaviour
 		if (inFront)
 		{		
 			Vector3 theForce = mRigidbody.velocity;
-            // The biker in front is pushed ahead by INTENSITY_SPEED_SHIFT (2.5) units/s on x. The
-            // one behind keeps half its x speed.
-            theForce.x += INTENSITY_SPEED_SHIFT; 
+            // The biker in front is pushed ahead by 2.5 units/s on x. The one behind keeps half its
+            // x speed.
+            theForce.x += 2.5f; 
             mRigidbody.velocity = theForce;
 		}
 		else
