@@ -51,7 +51,7 @@ public class Leaderboard : MonoBehaviour
 	
 	IEnumerator IGetGraphData(string sDeviceID, string sTableName, OneStringParameter SuccessCB, OneStringParameter FailureCB)
 	{	
-		string sTotalURL = "http://minigames.pixodev.com/PHP/GetMean.php?deviceid=" + sDeviceID + "&table=" + sTableName;
+		string sTotalURL = sAccessFileLocations + "GetMean.php?deviceid=" + sDeviceID + "&table=" + sTableName;
 		WWW theData = new WWW(sTotalURL);
 		yield return theData;
 		
@@ -91,7 +91,7 @@ public class Leaderboard : MonoBehaviour
 	
 	IEnumerator IUploadScore(string sDeviceID, string sTableName, int nScore, OneStringParameter SuccessCB, OneStringParameter FailureCB)
 	{	
-		string sTotalURL = "http://minigames.pixodev.com/PHP/UploadScore.php?deviceid=" + sDeviceID + "&table=" + sTableName + "&score=" + nScore;
+		string sTotalURL = sAccessFileLocations + "UploadScore.php?deviceid=" + sDeviceID + "&table=" + sTableName + "&score=" + nScore;
 		WWW theData = new WWW(sTotalURL);
 		yield return theData;
 		
@@ -131,7 +131,7 @@ public class Leaderboard : MonoBehaviour
 	
 	IEnumerator IRegister(string sDeviceID, OneStringParameter SuccessCB, OneStringParameter FailureCB)
 	{	
-		string sTotalURL = "http://minigames.pixodev.com/PHP/Register.php?deviceid=" + sDeviceID;
+		string sTotalURL = sAccessFileLocations + "Register.php?deviceid=" + sDeviceID;
 		WWW theData = new WWW(sTotalURL);
 		yield return theData;
 		
