@@ -158,9 +158,9 @@ public class Level : MonoBehaviour
 
 		ClearHurdles();
 
-		int tally = UnityEngine.Random.Range( 0, SegmentsEasy.Length );
+		int segmentIndex = UnityEngine.Random.Range( 0, SegmentsEasy.Length );
 
-		TextAsset	textAsset = SegmentsEasy[tally];
+		TextAsset	textAsset = SegmentsEasy[segmentIndex];
 
 		MemoryStream ms = new MemoryStream(textAsset.bytes);
 		BinaryReader	reader = new BinaryReader(ms);
@@ -313,7 +313,7 @@ public class Level : MonoBehaviour
 				Renderer[]		hurdleRens = hurdles[i].GetComponentsInChildren<Renderer>();
 				for (int j = 0; j < hurdleRens.Length; j++)
 				{
-					Bounds		bounds = hurdleRens[j].renderer.bounds;
+					Bounds		bounds = hurdleRens[j].bounds;
 					if (spawnPos.x >= bounds.min.x - 0.5f && spawnPos.x < bounds.max.x + 0.5f)
 					{
 						canSpawn = false;
