@@ -163,14 +163,13 @@ public class Editor : MonoBehaviour
 	/// </summary>
 	private void LapDuplicate(float inPosX)
 	{
-		float		posX = inPosX;
 		Hurdle[]	hurdles = HurdlesRoot.GetComponentsInChildren<Hurdle>();
 		for (int i = 0; i < hurdles.Length; i++)
 		{
 			if (hurdles[i].Type < Hurdle.eType.HurdleSegmentEnd)
 			{
 				float	startOffsetX = hurdles[i].transform.position.x - mInitPos.x;
-				Hurdle.Create(hurdles[i].Type, posX + startOffsetX, HurdlesRoot);
+				Hurdle.Create(hurdles[i].Type, inPosX + startOffsetX, HurdlesRoot);
 			}
 		}
 	}
