@@ -19,7 +19,7 @@ public class Graph : MonoBehaviour {
 	public TextMesh theYou;
 	private List<Vector3> theDataPoints = new List<Vector3>();
 	private List<Vector3> theScaledDataPoints = new List<Vector3>();
-	private int nNumberofZeros;
+	private int nSamplingStep;
 	
 	// Use this for initialization
 	public void Start () {
@@ -50,7 +50,7 @@ public class Graph : MonoBehaviour {
 	}
 	
 	private void CreateBellCurve (float fMean, float fStandardDeviation, float fMin, float fMax, float fYou) {
-		double stdDevD = (double)fStandardDeviation;	// Standard deviation - yes, you really do have to recalc in the loop - so just double preccise it so we can do that
+		double stdDevD = fStandardDeviation;	// Standard deviation - yes, you really do have to recalc in the loop - so just double preccise it so we can do that
 		
 		theLow.text = "Low\n" + fMin;
 		theHigh.text = "High\n" + fMax;
@@ -81,7 +81,7 @@ public class Graph : MonoBehaviour {
 			{
 				// Scale this with graph - display this for debugging purposes
                 double factor = 1.0 / (Mathf.Sqrt(2 * Mathf.PI) * stdDevD);
-                double power = System.Math.Exp(-(System.Math.Pow((double)(i - fMean), 2.0) / (2 * stdDevD * stdDevD)));
+                double power = System.Math.Exp(-(System.Math.Pow(i - fMean, 2.0) / (2 * stdDevD * stdDevD)));
 
                 float fFinalValue = (float)(factor * power) * fStandardDeviation;
                 Vector3 pt = new Vector3(fOffsetX, fFinalValue, 0);
@@ -90,14 +90,14 @@ public class Graph : MonoBehaviour {
 			}
 			
 			// Scores are whole numbers, so there are at least two points: a small range takes a smaller step.
-			nNumberofZeros = Math.Min(nNumberofZeros, theScaledDataPoints.Count / 2);
+			nSamplingStep = Math.Min(nSamplingStep, theScaledDataPoints.Count / 2);
 			for (int l = 0; l < theScaledDataPoints.Count; l++) 
 			{
                 // Due to the massive numbers across the board... we need to shrink this graph down before displaying it.
-				if(((l + (nNumberofZeros)) % (nNumberofZeros)) == 0 && ((l+(nNumberofZeros) < theScaledDataPoints.Count)))
+				if(((l + (nSamplingStep)) % (nSamplingStep)) == 0 && ((l+(nSamplingStep) < theScaledDataPoints.Count)))
 				{
                    
-					theDataPoints.Add(theScaledDataPoints[l+(nNumberofZeros)]);
+					theDataPoints.Add(theScaledDataPoints[l+(nSamplingStep)]);
 				}
 			}
 			
@@ -137,19 +137,19 @@ public class Graph : MonoBehaviour {
 
 	private int SmallerNumber(float fMaxNumber)
 	{
-		int b = Mathf.RoundToInt(fMaxNumber);
+		int nRoundedMax = Mathf.RoundToInt(fMaxNumber);
 		
-		string sMaxNumber = ""+b;	// Ex "500"
+		string sMaxNumber = ""+nRoundedMax;	// Ex "500"
 		string sNewNumber = "1";
 		
-		nNumberofZeros = 0;
+		nSamplingStep = 0;
 		int nLength = sMaxNumber.Length;
 		for (int i = 0; i < nLength; i++) {
-			nNumberofZeros+=1;
+			nSamplingStep+=1;
 		}
 		
-		sNewNumber = sNewNumber.PadRight(nNumberofZeros,'0');
-		nNumberofZeros = nNumberofZeros * 10;
+		sNewNumber = sNewNumber.PadRight(nSamplingStep,'0');
+		nSamplingStep = nSamplingStep * 10;
 		// Start with like 500, 2 zeros after that we want sNewNumber = 100
 		// The higher the number, the fewer points we have
 		return int.Parse(sNewNumber);
