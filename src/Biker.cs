@@ -562,7 +562,7 @@ public class Biker : MonoBehaviour
 				
 				if (nSlowTriggerCount == 0)
 				{
-					mRigidbody.drag = 0.0f;
+					mRigidbody.drag = DRAG_NORMAL;
 				}
 			}
 			else if (mTransform.position.x > fOpponentPosX2)
@@ -731,7 +731,7 @@ public class Biker : MonoBehaviour
 						
 			if (nSlowTriggerCount == 0)
 			{
-				mRigidbody.drag = 0.0f;
+				mRigidbody.drag = DRAG_NORMAL;
 			}
 		}
 		
